@@ -85,11 +85,11 @@ public class CatalogueService : ICatalogueService
             .Include(c => c.Images)
             .Where(c => c.Id != excludeId);
 
-        // A Celtic type with a tribe groups by that tribe in either the Tribe or the Authority
+        // A Gaulish type with a tribe groups by that tribe in either the Tribe or the Authority
         // column. Any other type groups by authority. With neither value there is no group, so an
         // empty list is returned instead of an unfiltered one.
-        if (culture == CoinCulture.Celtic && !string.IsNullOrWhiteSpace(tribe))
-            q = q.Where(c => c.Culture == CoinCulture.Celtic && (c.Tribe == tribe || c.Authority == tribe));
+        if (culture == CoinCulture.Gaulish && !string.IsNullOrWhiteSpace(tribe))
+            q = q.Where(c => c.Culture == CoinCulture.Gaulish && (c.Tribe == tribe || c.Authority == tribe));
         else if (!string.IsNullOrWhiteSpace(authority))
             q = q.Where(c => c.Authority == authority);
         else
@@ -112,8 +112,8 @@ public class CatalogueService : ICatalogueService
     /// </summary>
     public async Task<int> CountGroupAsync(CoinCulture culture, string? authority, string? tribe, CancellationToken ct = default)
     {
-        if (culture == CoinCulture.Celtic && !string.IsNullOrWhiteSpace(tribe))
-            return await _db.CoinTypes.CountAsync(c => c.Culture == CoinCulture.Celtic && (c.Tribe == tribe || c.Authority == tribe), ct);
+        if (culture == CoinCulture.Gaulish && !string.IsNullOrWhiteSpace(tribe))
+            return await _db.CoinTypes.CountAsync(c => c.Culture == CoinCulture.Gaulish && (c.Tribe == tribe || c.Authority == tribe), ct);
         if (!string.IsNullOrWhiteSpace(authority))
             return await _db.CoinTypes.CountAsync(c => c.Authority == authority, ct);
         return 0;

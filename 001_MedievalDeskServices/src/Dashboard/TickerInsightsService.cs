@@ -115,13 +115,13 @@ public class TickerInsightsService : ITickerInsightsService
                 largest.Min(t => t.Year),
                 largest.Max(t => t.End ?? t.Year));
 
-        // OldestFact carries the largest entity's fact, not the oldest type.
+        // TopEntity carries the largest entity's fact, not the oldest type.
         return new TickerInsights(
             CatalogueTypes: types.Count,
             OwnedTypes: types.Count(t => ownedIds.Contains(t.Id)),
             Entities: progress,
-            HighlightType: highlight,
+            Highlight: highlight,
             OldestType: oldestType,
-            OldestFact: largestFact);
+            TopEntity: largestFact);
     }
 }

@@ -32,10 +32,10 @@ public partial class CatalogueViewModel : ViewModelBase
     private Guid? _detailId;
 
     private static readonly AuthorityType[] AuthorityTypes =
-        { AuthorityType.Imperial, AuthorityType.Royal, AuthorityType.Ecclesiastical, AuthorityType.Municipal, AuthorityType.Anonymous };
+        { AuthorityType.Imperial, AuthorityType.Royal, AuthorityType.Ecclesiastical, AuthorityType.Municipal, AuthorityType.Uncertain };
 
     private static readonly VerificationStatus[] Verifications =
-        { VerificationStatus.Draft, VerificationStatus.Imported, VerificationStatus.Reviewed, VerificationStatus.Verified, VerificationStatus.Published };
+        { VerificationStatus.Draft, VerificationStatus.NeedsReview, VerificationStatus.Verified, VerificationStatus.Contested, VerificationStatus.Deprecated };
 
     // Century dropdown bounds.
     private static readonly Dictionary<int, (int From, int To)> CenturyMap = new()
@@ -470,6 +470,15 @@ public partial class CatalogueViewModel : ViewModelBase
             // the indicator while the current one is still running.
             if (token == _reloadToken) IsBusy = false;
         }
+    }
+
+    /// <summary>
+    /// Shows what an editor changed: owned photos, wishlist flags and the page.
+    /// </summary>
+    public override async Task RefreshAsync()
+    {
+        await LoadCollectionOverlaysAsync();
+        await ReloadAsync();
     }
 
     [RelayCommand]

@@ -42,9 +42,9 @@ public partial class CoinTypeListItem : CommunityToolkit.Mvvm.ComponentModel.Obs
         MintAndDate = CoinFormat.MintAndDate(t.Mint, t.DateFrom, t.DateTo);
         Reference = t.ReferencePrimary ?? t.RicReference ?? "";
         Material = t.MaterialLocalized ?? "";
-        // TitleLabel stays empty when the authority is blank and its type is Unknown.
+        // TitleLabel stays empty when the authority is blank and its type is Uncertain.
         TitleLabel = FirstNonEmpty(t.AuthorityLocalized,
-            t.AuthorityType != AuthorityType.Unknown ? CatalogTerms.AuthorityTypeLabel(t.AuthorityType) : null) ?? "";
+            t.AuthorityType != AuthorityType.Uncertain ? CatalogTerms.AuthorityTypeLabel(t.AuthorityType) : null) ?? "";
         _isWanted = wanted;
         // Prefer a user-provided photo over a bundled one.
         ObverseImagePath = userObverse ?? t.Images.FirstOrDefault(i => i.Side == ImageSide.Obverse)?.LocalPath

@@ -30,6 +30,8 @@ public partial class ExchangesViewModel : ViewModelBase
         _ = LoadAsync();
     }
 
+    public override Task RefreshAsync() => LoadAsync();
+
     private async Task LoadAsync()
     {
         var list = await _collection.GetForSaleAsync();

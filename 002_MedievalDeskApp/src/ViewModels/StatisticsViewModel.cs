@@ -17,7 +17,7 @@ namespace MedievalDesk.App.ViewModels;
 /// <summary>
 /// Collector statistics — read-only aggregates over the owned collection and the catalogue.
 /// </summary>
-public class StatisticsViewModel : ViewModelBase
+public partial class StatisticsViewModel : ViewModelBase
 {
     /// <summary>
     /// All counts and amounts are formatted with French grouping and a trailing euro sign.
@@ -27,10 +27,10 @@ public class StatisticsViewModel : ViewModelBase
     /// <summary>Period colours, keyed by period.</summary>
     private static readonly Dictionary<MedievalPeriod, string> PeriodColors = new()
     {
-        [MedievalPeriod.EarlyMedieval] = "#B0894F",
-        [MedievalPeriod.HighLate] = "#1B2A4A",
-        [MedievalPeriod.FiftyYears] = "#5B79A8",
-        [MedievalPeriod.Uncertain] = "#C7CDD6",
+        [MedievalPeriod.Early] = "#B0894F",
+        [MedievalPeriod.High] = "#1B2A4A",
+        [MedievalPeriod.Late] = "#5B79A8",
+        [MedievalPeriod.Unknown] = "#C7CDD6",
     };
 
     private readonly ICollectionService _collection;
@@ -105,7 +105,7 @@ public class StatisticsViewModel : ViewModelBase
         Fill(ByDenomination, Bars(coins.Select(c => CatalogTerms.Denomination(First(c.Denomination, c.CoinType?.Denomination))).Where(NotEmpty), 6));
 
         var byPeriod = coins
-            .GroupBy(c => c.CoinType == null ? MedievalPeriod.Uncertain : MedievalPeriods.Classify(c.CoinType.DateFrom, c.CoinType.DateTo))
+            .GroupBy(c => c.CoinType == null ? MedievalPeriod.Unknown : MedievalPeriods.Classify(c.CoinType.DateFrom, c.CoinType.DateTo))
             .Select(g => (Period: g.Key, Count: g.Count()))
             .OrderByDescending(x => x.Count)
             .ToList();

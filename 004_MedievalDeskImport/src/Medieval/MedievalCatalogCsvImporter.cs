@@ -132,7 +132,7 @@ public static class MedievalCatalogCsvImporter
         {
             report.UnknownTaxonomy(code, $"verification_status inconnu : « {row.VerificationStatus} » → NeedsReview");
         }
-        if (verification is VerificationStatus.Imported or VerificationStatus.NeedsReview)
+        if (verification is VerificationStatus.NeedsReview)
         {
             report.Warn(code, "non publiable tant que le statut n'est pas Verified (§18.1)");
         }

@@ -1,0 +1,6 @@
+namespace MedievalDesk.Core.Dashboard;
+
+/// <summary>
+/// Figures for the start screen.
+/// </summary>
+public record DashboardStats;

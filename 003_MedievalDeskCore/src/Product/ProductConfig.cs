@@ -1,0 +1,6 @@
+namespace MedievalDesk.Core.Product;
+
+/// <summary>
+/// The product configuration.
+/// </summary>
+public record ProductConfig;

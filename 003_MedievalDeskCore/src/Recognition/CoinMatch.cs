@@ -1,0 +1,6 @@
+namespace MedievalDesk.Core.Recognition;
+
+/// <summary>
+/// A catalogue entry that matches a query image.
+/// </summary>
+public record CoinMatch;

@@ -1,0 +1,6 @@
+namespace MedievalDesk.Core.Settings;
+
+/// <summary>
+/// The user settings.
+/// </summary>
+public record AppSettings;

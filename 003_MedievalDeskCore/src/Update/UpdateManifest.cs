@@ -1,0 +1,6 @@
+namespace MedievalDesk.Core.Update;
+
+/// <summary>
+/// The update manifest.
+/// </summary>
+public record UpdateManifest;
