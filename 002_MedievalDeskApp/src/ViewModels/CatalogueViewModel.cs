@@ -608,6 +608,8 @@ public partial class CatalogueViewModel : ViewModelBase
         var newValue = !item.IsWanted;
         await _wishlist.SetWantedAsync(item.Id, newValue);
         item.IsWanted = newValue;
+        // Kept in the overlay too, so the next reload of the page shows the flag.
+        if (newValue) _wantedIds.Add(item.Id); else _wantedIds.Remove(item.Id);
     }
 
     /// <summary>Deletes a coin TYPE from the catalogue after confirmation. Drops the card from view
