@@ -37,9 +37,10 @@ public static class Composition
 
     /// <summary>
     /// Splits a pre-split medievaldesk.db, creates the catalogue (with its search index) and the
-    /// user file, fills an empty catalogue from the sample and registers every service.
+    /// user file, fills an empty catalogue from the sample and registers every service;
+    /// overrides may replace a registration, as tests do with the dialogs.
     /// </summary>
-    public static ServiceProvider Create(string dataDir)
+    public static ServiceProvider Create(string dataDir, Action<IServiceCollection>? overrides = null)
     {
         DataDir = dataDir;
         Directory.CreateDirectory(dataDir);
@@ -78,6 +79,7 @@ public static class Composition
         services.AddTransient<StatisticsViewModel>();
         services.AddTransient<SettingsViewModel>();
 
+        overrides?.Invoke(services);
         var sp = services.BuildServiceProvider();
         using (var catalog = sp.GetRequiredService<CatalogDbContext>())
         {
