@@ -109,9 +109,10 @@ public partial class CoinTypeEditViewModel : ViewModelBase
     private async Task SaveAsync()
     {
         if (_type is null) return;
-        if (!TryNumber(WeightText, "EditWeightG", out var weight) || !TryNumber(DiameterText, "EditDiameterMm", out var diameter)
-            || !TryInt(DieAxisText, "EditAxeHeures", out var axis) || !TryInt(DateFromText, "EditDateFrom", out var from)
-            || !TryInt(DateToText, "EditDate", out var to))
+        var n = _notifications;
+        if (!TryDecimal(WeightText, "EditWeightG", n, out var weight) || !TryDecimal(DiameterText, "EditDiameterMm", n, out var diameter)
+            || !TryInt(DieAxisText, "EditAxeHeures", n, out var axis) || !TryInt(DateFromText, "EditDateFrom", n, out var from)
+            || !TryInt(DateToText, "EditDate", n, out var to))
             return;
         _type.Authority = Blank(Authority);
         _type.Ruler = Blank(Ruler);
@@ -150,36 +151,9 @@ public partial class CoinTypeEditViewModel : ViewModelBase
 
     private async Task ReplaceImageAsync(ImageSide side)
     {
-        if (_type is null || await _dialogs.PickImageAsync(L.T(side == ImageSide.Obverse ? "EditReplaceObverse" : "EditReplaceReverse")) is not { } path) return;
-        StoredImage stored;
-        try { stored = await _images.SaveCollectionImageAsync(path); }
-        catch (Exception e) when (e is IOException or InvalidDataException or UnauthorizedAccessException)
-        {
-            _notifications.Notify(L.F("NotifyImageFailed", path));
-            return;
-        }
+        if (_type is null || await PickPictureAsync(side, _dialogs, _images, _notifications) is not { } stored) return;
         await _catalogue.SetTypeImageAsync(_type.Id, side, new ImageAsset { LocalPath = stored.LocalPath });
         if (side == ImageSide.Obverse) ObverseImagePath = stored.LocalPath;
         else ReverseImagePath = stored.LocalPath;
     }
-
-    private bool TryNumber(string? text, string field, out decimal? value)
-    {
-        value = null;
-        if (string.IsNullOrWhiteSpace(text)) return true;
-        if (decimal.TryParse(text.Trim().Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out var v)) { value = v; return true; }
-        _notifications.Notify(L.F("EditInvalidNumber", L.T(field), text));
-        return false;
-    }
-
-    private bool TryInt(string? text, string field, out int? value)
-    {
-        value = null;
-        if (string.IsNullOrWhiteSpace(text)) return true;
-        if (int.TryParse(text.Trim(), NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out var v)) { value = v; return true; }
-        _notifications.Notify(L.F("EditInvalidNumber", L.T(field), text));
-        return false;
-    }
-
-    private static string? Blank(string? s) => string.IsNullOrWhiteSpace(s) ? null : s.Trim();
 }

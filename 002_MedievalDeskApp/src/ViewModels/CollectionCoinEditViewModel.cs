@@ -131,7 +131,8 @@ public partial class CollectionCoinEditViewModel : ViewModelBase
             }
             date = d;
         }
-        if (!TryAmount(PurchasePriceText, "FieldPurchasePrice", out var price) || !TryAmount(EstimatedValueText, "FieldEstimatedValue", out var value)) return;
+        if (!TryDecimal(PurchasePriceText, "FieldPurchasePrice", _notifications, out var price)
+            || !TryDecimal(EstimatedValueText, "FieldEstimatedValue", _notifications, out var value)) return;
 
         _coin.InventoryNumber = Blank(InventoryNumber);
         _coin.Authority = Blank(Authority);
@@ -179,25 +180,9 @@ public partial class CollectionCoinEditViewModel : ViewModelBase
 
     private async Task PickImageAsync(ImageSide side)
     {
-        if (await _dialogs.PickImageAsync(L.T(side == ImageSide.Obverse ? "EditReplaceObverse" : "EditReplaceReverse")) is not { } path) return;
-        try { _newImages[side] = await _images.SaveCollectionImageAsync(path); }
-        catch (Exception e) when (e is IOException or InvalidDataException or UnauthorizedAccessException)
-        {
-            _notifications.Notify(L.F("NotifyImageFailed", path));
-            return;
-        }
-        if (side == ImageSide.Obverse) ObverseImagePath = _newImages[side].LocalPath;
-        else ReverseImagePath = _newImages[side].LocalPath;
+        if (await PickPictureAsync(side, _dialogs, _images, _notifications) is not { } stored) return;
+        _newImages[side] = stored;
+        if (side == ImageSide.Obverse) ObverseImagePath = stored.LocalPath;
+        else ReverseImagePath = stored.LocalPath;
     }
-
-    private bool TryAmount(string? text, string field, out decimal? value)
-    {
-        value = null;
-        if (string.IsNullOrWhiteSpace(text)) return true;
-        if (decimal.TryParse(text.Trim().Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out var v)) { value = v; return true; }
-        _notifications.Notify(L.F("EditInvalidNumber", L.T(field), text));
-        return false;
-    }
-
-    private static string? Blank(string? s) => string.IsNullOrWhiteSpace(s) ? null : s.Trim();
 }
