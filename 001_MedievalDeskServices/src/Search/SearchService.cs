@@ -24,7 +24,8 @@ public class SearchService : ISearchService
     {
         if (HasIndex(db)) return;
         var values = string.Join(", ", Columns.Split(", ").Select(c => "new." + c));
-        db.Database.ExecuteSqlRaw($"""
+        // Column names only: the statements take no values.
+        var sql = $"""
             CREATE VIRTUAL TABLE CoinTypeSearch USING fts5(Id UNINDEXED, {Columns});
             CREATE TRIGGER CoinTypes_ai AFTER INSERT ON CoinTypes BEGIN
                 INSERT INTO CoinTypeSearch(Id, {Columns}) VALUES (new.Id, {values}); END;
@@ -34,7 +35,8 @@ public class SearchService : ISearchService
                 DELETE FROM CoinTypeSearch WHERE Id = old.Id;
                 INSERT INTO CoinTypeSearch(Id, {Columns}) VALUES (new.Id, {values}); END;
             INSERT INTO CoinTypeSearch(Id, {Columns}) SELECT Id, {Columns} FROM CoinTypes;
-            """);
+            """;
+        db.Database.ExecuteSqlRaw(sql);
     }
 
     private static bool HasIndex(CatalogDbContext db)
