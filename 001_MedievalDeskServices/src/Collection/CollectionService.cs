@@ -38,7 +38,6 @@ public class CollectionService : ICollectionService
 
     public async Task<Guid> AddAsync(CollectionCoin coin, CancellationToken ct = default)
     {
-        coin.CoinType = null;
         _user.CollectionCoins.Add(coin);
         await _user.SaveChangesAsync(ct);
         _user.ChangeTracker.Clear();

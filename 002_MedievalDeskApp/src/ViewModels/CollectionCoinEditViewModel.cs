@@ -144,8 +144,6 @@ public partial class CollectionCoinEditViewModel : ViewModelBase
         _coin.Status = (CoinStatus)StatusIndex;
         if (IsNew)
         {
-            _coin.Images = new();
-            _coin.ProvenanceEvents = new();
             await _collection.AddAsync(_coin);
             IsNew = false;
         }
