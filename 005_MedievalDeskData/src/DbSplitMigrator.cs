@@ -27,6 +27,20 @@ public static class DbSplitMigrator
             Exec(cn, "DELETE FROM ImageAssets WHERE CollectionCoinId IS NOT NULL;");
             foreach (var t in new[] { "ProvenanceEvents", "ValuationEntries", "CollectionCoins", "Trays" })
                 Exec(cn, $"DROP TABLE IF EXISTS \"{t}\";");
+            // ImageAssets still has its foreign key to the dropped CollectionCoins, and SQLite
+            // refuses writes to ImageAssets while it does; the table is rebuilt without that key.
+            Exec(cn, """
+                CREATE TABLE "ImageAssets_new" ("Id" TEXT NOT NULL CONSTRAINT "PK_ImageAssets" PRIMARY KEY, "CoinTypeId" TEXT NULL, "CollectionCoinId" TEXT NULL,
+                    "Side" INTEGER NOT NULL, "LocalPath" TEXT NOT NULL, "IsUserOwned" INTEGER NOT NULL, "Sha256" TEXT NULL, "PerceptualHash" TEXT NULL,
+                    "RightsStatus" TEXT NULL, "LicenseName" TEXT NULL,
+                    CONSTRAINT "FK_ImageAssets_CoinTypes_CoinTypeId" FOREIGN KEY ("CoinTypeId") REFERENCES "CoinTypes" ("Id") ON DELETE CASCADE);
+                INSERT INTO "ImageAssets_new" SELECT * FROM "ImageAssets";
+                DROP TABLE "ImageAssets";
+                ALTER TABLE "ImageAssets_new" RENAME TO "ImageAssets";
+                CREATE INDEX "IX_ImageAssets_CoinTypeId" ON "ImageAssets" ("CoinTypeId");
+                CREATE INDEX "IX_ImageAssets_PerceptualHash" ON "ImageAssets" ("PerceptualHash");
+                CREATE INDEX "IX_ImageAssets_Sha256" ON "ImageAssets" ("Sha256");
+                """);
             // VACUUM reclaims the space freed by the deletes and drops, so each copy holds only
             // its own data.
             Exec(cn, "VACUUM;");

@@ -1,6 +1,7 @@
 using MedievalDesk.Core;
 using MedievalDesk.Core.Entities;
 using MedievalDesk.Data;
+using MedievalDesk.Services.Catalogue;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
@@ -25,7 +26,8 @@ public class DataTests
     }
 
     /// <summary>
-    /// A pre-split database made through InitialCreate with a type, a coin with two pictures and a tray.
+    /// A pre-split database made through InitialCreate with a type and a reference, a coin with two
+    /// pictures and a tray.
     /// </summary>
     internal static (Guid TypeId, Guid CoinId) CreatePreSplit(TestData data)
     {
@@ -33,6 +35,7 @@ public class DataTests
         db.Database.Migrate();
         var type = new CoinType { Authority = "Roi de France", Denomination = "Gros tournois", DateFrom = 1266, CatalogCode = "GT" };
         type.Images.Add(new ImageAsset { Side = ImageSide.Obverse, LocalPath = "type.jpg" });
+        type.References.Add(new CoinReference { Catalogue = "Dy", Reference = "198" });
         var coin = new CollectionCoin { CoinType = type, InventoryNumber = "MD-001" };
         coin.Images.Add(new ImageAsset { Side = ImageSide.Obverse, LocalPath = "coin.jpg", IsUserOwned = true });
         db.CollectionCoins.Add(coin);
@@ -55,7 +58,7 @@ public class DataTests
     }
 
     [Fact]
-    public void Split_gives_a_catalogue_file_and_a_user_file_that_the_contexts_read()
+    public async Task Split_gives_a_catalogue_file_and_a_user_file_that_the_contexts_read()
     {
         using var data = new TestData();
         var (typeId, coinId) = CreatePreSplit(data);
@@ -90,5 +93,13 @@ public class DataTests
         File.Copy(data.PathOf("medievaldesk.db.pre-split.bak"), data.PathOf("medievaldesk.db"));
         DbSplitMigrator.SplitIfNeeded(data.PathOf("medievaldesk.db"), data.PathOf("catalog.db"), data.PathOf("user.db"));
         using (var user = data.User()) Assert.Equal(2, user.CollectionCoins.Count());
+
+        // The split catalogue takes a new type picture and lets a type go with its dependent rows.
+        var service = new CatalogueService(data.Catalog());
+        await service.SetTypeImageAsync(typeId, ImageSide.Obverse, new ImageAsset { LocalPath = "new.jpg" });
+        Assert.Equal("new.jpg", Assert.Single((await service.GetByIdAsync(typeId))!.Images).LocalPath);
+        await service.DeleteTypeAsync(typeId);
+        using (var catalog = data.Catalog())
+            Assert.Equal((0, 0, 0), (catalog.CoinTypes.Count(), catalog.ImageAssets.Count(), catalog.CoinReferences.Count()));
     }
 }
