@@ -252,6 +252,11 @@ public class AppTests : IDisposable
         Assert.Empty(await Sp.GetRequiredService<Core.Collection.ICollectionService>().GetAllAsync());
 
         editor.PurchasePriceText = "120";
+        editor.PurchaseDateText = "hier";
+        await editor.SaveCommand.ExecuteAsync(null);
+        Assert.Equal("Date d'achat : « hier » n'est pas une date valide (AAAA-MM-JJ) ; rien n'a été enregistré.", Notice);
+        Assert.Empty(await Sp.GetRequiredService<Core.Collection.ICollectionService>().GetAllAsync());
+
         editor.PurchaseDateText = "2024-05-18";
         _dialogs.Picture = Picture();
         await editor.ReplaceObverseImageCommand.ExecuteAsync(null);
@@ -302,10 +307,12 @@ public class AppTests : IDisposable
         stats.ActivateLicenseCommand.Execute(null);
         var settings = Assert.IsType<SettingsViewModel>(Navigation.Current);
         Assert.Equal("Mode : démonstration", settings.ModeLabel);
+        await settings.ActivateCommand.ExecuteAsync(null);
+        Assert.Equal("Activation refusée. L'adresse e-mail et la clé sont requises.", settings.ResultMessage);
         settings.Email = "collector@example.org";
         settings.Key = "ABCD-1234";
         await settings.ActivateCommand.ExecuteAsync(null);
-        Assert.StartsWith("Activation refusée.", settings.ResultMessage);
+        Assert.Equal("Activation refusée. Le serveur de licences a refusé la demande.", settings.ResultMessage);
         Assert.Equal(LicenseMode.Locked, Sp.GetRequiredService<ILicenseEngine>().Mode);
         Assert.True(Sp.GetRequiredService<StatisticsViewModel>().IsDemo);
     }

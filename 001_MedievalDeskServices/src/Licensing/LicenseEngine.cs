@@ -44,15 +44,15 @@ public class LicenseEngine : ILicenseEngine
     public async Task<LicenseResult> ActivateAsync(string email, string key, CancellationToken ct = default)
     {
         if (string.IsNullOrWhiteSpace(email) || string.IsNullOrWhiteSpace(key))
-            return new LicenseResult(false, "E-mail and key are required.");
+            return new LicenseResult(false, "LicenseCredentialsRequired");
         var answer = await _server.ActivateAsync(email.Trim(), key.Trim(), _device.Fingerprint(), ct);
         if (!answer.Success || answer.RawToken is null)
-            return new LicenseResult(false, answer.Error ?? "The activation was refused.");
+            return new LicenseResult(false, "LicenseServerRefused");
         if (Judge(answer.RawToken).Mode == LicenseMode.Locked)
-            return new LicenseResult(false, "The licence token could not be verified.");
+            return new LicenseResult(false, "LicenseTokenUnverified");
         _store.Save(new StoredLicense(answer.RawToken));
         Refresh();
-        return new LicenseResult(true, "Licence activated.");
+        return new LicenseResult(true, "LicenseActivated");
     }
 
     /// <summary>
@@ -60,14 +60,14 @@ public class LicenseEngine : ILicenseEngine
     /// </summary>
     public async Task<LicenseResult> RequestTrialAsync(string email, CancellationToken ct = default)
     {
-        if (string.IsNullOrWhiteSpace(email)) return new LicenseResult(false, "E-mail is required.");
+        if (string.IsNullOrWhiteSpace(email)) return new LicenseResult(false, "LicenseEmailRequired");
         await _server.RequestTrialAsync(email.Trim(), ct);
-        return new LicenseResult(true, "Trial requested.");
+        return new LicenseResult(true, "LicenseTrialRequested");
     }
 
     public async Task<LicenseResult> ValidateAsync(CancellationToken ct = default)
     {
-        if (_store.Load().RawToken is not { } raw) return new LicenseResult(false, "No licence is stored.");
+        if (_store.Load().RawToken is not { } raw) return new LicenseResult(false, "LicenseNoneStored");
         return await CheckOnlineAsync(raw, ct);
     }
 
@@ -76,7 +76,7 @@ public class LicenseEngine : ILicenseEngine
         if (_store.Load().RawToken is { } raw) await _server.DeactivateAsync(raw, ct);
         _store.Clear();
         Refresh();
-        return new LicenseResult(true, "This device was released.");
+        return new LicenseResult(true, "LicenseDeviceReleased");
     }
 
     /// <summary>
@@ -85,10 +85,10 @@ public class LicenseEngine : ILicenseEngine
     private async Task<LicenseResult> CheckOnlineAsync(string raw, CancellationToken ct)
     {
         var answer = await _server.ValidateAsync(raw, ct);
-        if (!answer.Reached) return new LicenseResult(State.IsUnlocked, answer.Error ?? "The licence server could not be reached.");
+        if (!answer.Reached) return new LicenseResult(State.IsUnlocked, "LicenseServerUnreachable");
         if (!answer.Valid) _store.Clear();
         Refresh();
-        return new LicenseResult(State.IsUnlocked, answer.Valid ? "Licence valid." : answer.Error ?? "The licence was refused.");
+        return new LicenseResult(State.IsUnlocked, answer.Valid ? "LicenseValid" : "LicenseRefused");
     }
 
     private LicenseState Judge(string? raw)

@@ -126,7 +126,7 @@ public partial class CollectionCoinEditViewModel : ViewModelBase
         {
             if (!DateTime.TryParse(PurchaseDateText.Trim(), CultureInfo.InvariantCulture, DateTimeStyles.None, out var d))
             {
-                _notifications.Notify(L.F("EditInvalidNumber", L.T("FieldPurchaseDate"), PurchaseDateText));
+                _notifications.Notify(L.F("EditInvalidDate", L.T("FieldPurchaseDate"), PurchaseDateText));
                 return;
             }
             date = d;

@@ -28,6 +28,6 @@ public partial class SettingsViewModel : ViewModelBase
     {
         var result = await _license.ActivateAsync(Email, Key);
         ModeLabel = L.T("LicenseMode" + _license.Mode);
-        ResultMessage = L.T(result.Success ? "LicenseActivated" : "LicenseActivationFailed") + " " + result.Message;
+        ResultMessage = result.Success ? L.T(result.Message) : L.T("LicenseActivationFailed") + " " + L.T(result.Message);
     }
 }

@@ -1,6 +1,7 @@
 namespace MedievalDesk.Core.Licensing;
 
 /// <summary>
-/// Outcome of a licence action, with a message for the user.
+/// Outcome of a licence action; Message is the string-table key of what the user is told, so the
+/// UI shows it in its own language.
 /// </summary>
 public record LicenseResult(bool Success, string Message);
