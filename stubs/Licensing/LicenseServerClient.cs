@@ -9,13 +9,11 @@ namespace MedievalDesk.Stubs.Licensing;
 /// </summary>
 public class LicenseServerClient : ILicenseServerClient
 {
-    private const string Refused = "The licence server refused the request.";
-
     public Task<ServerActivation> ActivateAsync(string email, string key, string deviceFingerprint, CancellationToken ct = default)
-        => Task.FromResult(new ServerActivation(false, null, Refused));
+        => Task.FromResult(new ServerActivation(false, null));
 
     public Task<ServerValidation> ValidateAsync(string rawToken, CancellationToken ct = default)
-        => Task.FromResult(new ServerValidation(true, false, Refused));
+        => Task.FromResult(new ServerValidation(true, false));
 
     public Task DeactivateAsync(string rawToken, CancellationToken ct = default) => Task.CompletedTask;
 

@@ -3,4 +3,4 @@ namespace MedievalDesk.Core.Licensing;
 /// <summary>
 /// The server's answer to an activation; RawToken is set only on success.
 /// </summary>
-public record ServerActivation(bool Success, string? RawToken, string? Error);
+public record ServerActivation(bool Success, string? RawToken);
