@@ -20,8 +20,8 @@ public class CatalogueService : ICatalogueService
     public async Task<IReadOnlyList<CoinType>> GetPageAsync(int skip, int take, CatalogueFilter? filter = null, CancellationToken ct = default)
     {
         IQueryable<CoinType> q = Apply(_db.CoinTypes.AsNoTracking().Include(t => t.Images), filter);
-        // A fixed sort order keeps Skip and Take pages consistent between calls.
-        q = q.OrderBy(t => t.Authority).ThenBy(t => t.Denomination).ThenBy(t => t.DateFrom);
+        // A fixed sort order, ending on the unique id, keeps Skip and Take pages consistent between calls.
+        q = q.OrderBy(t => t.Authority).ThenBy(t => t.Denomination).ThenBy(t => t.DateFrom).ThenBy(t => t.Id);
         return await q.Skip(skip).Take(take).ToListAsync(ct);
     }
 

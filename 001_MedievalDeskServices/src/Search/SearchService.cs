@@ -74,6 +74,6 @@ public class SearchService : ISearchService
                 || EF.Functions.Like(t.ObverseLegend, p) || EF.Functions.Like(t.ReverseLegend, p)
                 || EF.Functions.Like(t.ReferencePrimary, p));
         }
-        return await q.OrderBy(t => t.Authority).ThenBy(t => t.Denomination).Skip(offset).Take(limit).ToListAsync(ct);
+        return await q.OrderBy(t => t.Authority).ThenBy(t => t.Denomination).ThenBy(t => t.Id).Skip(offset).Take(limit).ToListAsync(ct);
     }
 }
