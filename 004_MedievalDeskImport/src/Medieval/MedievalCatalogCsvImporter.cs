@@ -295,14 +295,14 @@ public static class MedievalCatalogCsvImporter
         // values return null.
         if (string.IsNullOrWhiteSpace(s)) return AuthorityType.Uncertain;
         // Enum.TryParse also accepts numeric strings, so "2" parses to whatever member has that
-        // value.
-        return Enum.TryParse<AuthorityType>(s.Trim(), ignoreCase: true, out var v) ? v : null;
+        // value; a number that names no member is unknown.
+        return Enum.TryParse<AuthorityType>(s.Trim(), ignoreCase: true, out var v) && Enum.IsDefined(v) ? v : null;
     }
 
     private static VerificationStatus ParseVerification(string? s, out bool known)
     {
         if (!string.IsNullOrWhiteSpace(s) &&
-            Enum.TryParse<VerificationStatus>(s.Trim(), ignoreCase: true, out var v))
+            Enum.TryParse<VerificationStatus>(s.Trim(), ignoreCase: true, out var v) && Enum.IsDefined(v))
         {
             known = true;
             return v;
