@@ -255,13 +255,19 @@ public partial class CatalogueViewModel : ViewModelBase
     private async Task InitAsync()
     {
         // Criteria values are loaded as the catalog master (French) so the master always filters,
-        // whatever the UI language shows.
-        _materials = await _catalogue.GetMaterialsAsync();
-        _denominations = await _catalogue.GetDenominationsAsync();
-        _entities = await _catalogue.GetHistoricalEntitiesAsync();
-        _dynasties = await _catalogue.GetDynastiesAsync();
-        _rulers = await _catalogue.GetRulersAsync();
-        _territories = await _catalogue.GetTerritoriesAsync();
+        // whatever the UI language shows. Read inside the gate, since a dropdown or query change
+        // can start a reload on the same context meanwhile.
+        await _dbGate.WaitAsync();
+        try
+        {
+            _materials = await _catalogue.GetMaterialsAsync();
+            _denominations = await _catalogue.GetDenominationsAsync();
+            _entities = await _catalogue.GetHistoricalEntitiesAsync();
+            _dynasties = await _catalogue.GetDynastiesAsync();
+            _rulers = await _catalogue.GetRulersAsync();
+            _territories = await _catalogue.GetTerritoriesAsync();
+        }
+        finally { _dbGate.Release(); }
 
         // Option lists show the DISPLAY label, sorted in the current collation (territories unsorted).
         AddOptions(MaterialOptions, Sorted(_materials, CatalogTerms.Material));
@@ -295,27 +301,34 @@ public partial class CatalogueViewModel : ViewModelBase
     /// else any owned image), its owned reverse photo, and the wishlist.</summary>
     private async Task LoadCollectionOverlaysAsync()
     {
-        _userObv.Clear();
-        _userRev.Clear();
-        foreach (var c in await _collection.GetAllAsync())
+        // Read inside the gate, so the collection and wishlist contexts are not used by a detail
+        // load or a wishlist toggle at the same time.
+        await _dbGate.WaitAsync();
+        try
         {
-            // Collection coins not linked to a catalogue type have nothing to overlay.
-            if (c.CoinTypeId is not { } tid) continue;
-            // When several owned coins share a type, the first coin with a matching photo wins.
-            if (!_userObv.ContainsKey(tid))
+            _userObv.Clear();
+            _userRev.Clear();
+            foreach (var c in await _collection.GetAllAsync())
             {
-                var img = c.Images.FirstOrDefault(i => i.IsUserOwned && i.Side == ImageSide.Obverse)
-                          ?? c.Images.FirstOrDefault(i => i.IsUserOwned);
-                if (img != null) _userObv[tid] = img.LocalPath;
+                // Collection coins not linked to a catalogue type have nothing to overlay.
+                if (c.CoinTypeId is not { } tid) continue;
+                // When several owned coins share a type, the first coin with a matching photo wins.
+                if (!_userObv.ContainsKey(tid))
+                {
+                    var img = c.Images.FirstOrDefault(i => i.IsUserOwned && i.Side == ImageSide.Obverse)
+                              ?? c.Images.FirstOrDefault(i => i.IsUserOwned);
+                    if (img != null) _userObv[tid] = img.LocalPath;
+                }
+                if (!_userRev.ContainsKey(tid))
+                {
+                    var img = c.Images.FirstOrDefault(i => i.IsUserOwned && i.Side == ImageSide.Reverse);
+                    if (img != null) _userRev[tid] = img.LocalPath;
+                }
             }
-            if (!_userRev.ContainsKey(tid))
-            {
-                var img = c.Images.FirstOrDefault(i => i.IsUserOwned && i.Side == ImageSide.Reverse);
-                if (img != null) _userRev[tid] = img.LocalPath;
-            }
+            var wanted = await _wishlist.GetWantedIdsAsync();
+            _wantedIds = wanted.ToHashSet();
         }
-        var wanted = await _wishlist.GetWantedIdsAsync();
-        _wantedIds = wanted.ToHashSet();
+        finally { _dbGate.Release(); }
     }
 
     private static void AddOptions(ObservableCollection<string> target, IEnumerable<string> values)
@@ -606,7 +619,9 @@ public partial class CatalogueViewModel : ViewModelBase
         // The card changes only after the store call finishes, so a failing call leaves the card
         // unchanged.
         var newValue = !item.IsWanted;
-        await _wishlist.SetWantedAsync(item.Id, newValue);
+        await _dbGate.WaitAsync();
+        try { await _wishlist.SetWantedAsync(item.Id, newValue); }
+        finally { _dbGate.Release(); }
         item.IsWanted = newValue;
         // Kept in the overlay too, so the next reload of the page shows the flag.
         if (newValue) _wantedIds.Add(item.Id); else _wantedIds.Remove(item.Id);
@@ -620,7 +635,10 @@ public partial class CatalogueViewModel : ViewModelBase
         var label = string.Join(" — ", new[] { item.Authority, item.Denomination }.Where(s => !string.IsNullOrWhiteSpace(s)));
         if (!await dlg.ConfirmAsync(L.T("CatDeleteTitle"), L.F("CatDeleteConfirmFormat", label))) return;
 
-        await _catalogue.DeleteTypeAsync(item.Id);
+        // Inside the gate, so the delete cannot overlap a reload on the catalogue context.
+        await _dbGate.WaitAsync();
+        try { await _catalogue.DeleteTypeAsync(item.Id); }
+        finally { _dbGate.Release(); }
         // Only the visible card is removed; the page is not reloaded, so it shows one fewer item
         // until the next reload.
         Items.Remove(item);
