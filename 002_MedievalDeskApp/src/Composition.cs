@@ -33,7 +33,7 @@ public static class Composition
     public static string DataDir { get; private set; } = DefaultDataDir;
 
     public static string DefaultDataDir
-        => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MedievalDesk");
+        => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "MedievalDesk");
 
     /// <summary>
     /// Splits a pre-split medievaldesk.db, creates the catalogue (with its search index) and the
