@@ -61,7 +61,7 @@ public class CatalogueService : ICatalogueService
         var rulers = await _db.CoinTypes.AsNoTracking()
             .Where(t => t.Ruler != null && t.Ruler != "")
             .Select(t => t.Ruler!).Distinct().ToListAsync(ct);
-        var tribes = await _db.CoinTypes.AsNoTracking()
+        var authorities = await _db.CoinTypes.AsNoTracking()
             .Where(t => t.Authority != null && t.Authority != "")
             .Select(t => t.Authority!).Distinct().ToListAsync(ct);
         var denoms = await _db.CoinTypes.AsNoTracking()
@@ -72,7 +72,7 @@ public class CatalogueService : ICatalogueService
         // precedence over authorities, and authorities over denominations, when two terms differ
         // only by case.
         return rulers.Select(r => CatalogTerms.Ruler(r!)!)
-            .Concat(tribes.Select(a => CatalogTerms.Authority(a)!))
+            .Concat(authorities.Select(a => CatalogTerms.Authority(a)!))
             .Concat(denoms.Select(d => CatalogTerms.Denomination(d)!))
             .Distinct(StringComparer.OrdinalIgnoreCase)
             .OrderBy(s => s, StringComparer.CurrentCulture)
@@ -147,9 +147,9 @@ public class CatalogueService : ICatalogueService
         // both dates null never matches any named period.
         q = f.Period switch
         {
-            "Early" => q.Where(t => (t.DateFrom ?? t.DateTo) < 987),
-            "High" => q.Where(t => (t.DateFrom ?? t.DateTo) >= 987 && (t.DateFrom ?? t.DateTo) < 1328),
-            "Late" => q.Where(t => (t.DateFrom ?? t.DateTo) >= 1328),
+            "Early" => q.Where(t => (t.DateFrom ?? t.DateTo) < MedievalPeriods.HighStart),
+            "High" => q.Where(t => (t.DateFrom ?? t.DateTo) >= MedievalPeriods.HighStart && (t.DateFrom ?? t.DateTo) < MedievalPeriods.LateStart),
+            "Late" => q.Where(t => (t.DateFrom ?? t.DateTo) >= MedievalPeriods.LateStart),
             _ => q
         };
         return q;
