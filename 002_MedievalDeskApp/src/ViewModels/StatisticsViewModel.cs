@@ -112,11 +112,11 @@ public partial class StatisticsViewModel : ViewModelBase
         // Total of the grouped counts, which equals the coin count because every coin lands in
         // exactly one period group. It is zero only when there are no coins, and then the loop
         // adds nothing.
-        var period = byPeriod.Sum(x => x.Count);
+        var periodTotal = byPeriod.Sum(x => x.Count);
         ByPeriod.Clear();
         foreach (var p in byPeriod)
             ByPeriod.Add(new PeriodSlice(L.T(DashboardService.PeriodKey(p.Period)), p.Count,
-                period == 0 ? 0 : Math.Round(100.0 * p.Count / period, 1),
+                periodTotal == 0 ? 0 : Math.Round(100.0 * p.Count / periodTotal, 1),
                 PeriodColors[p.Period]));
 
         // Coins without a purchase date are left out of this chart, so these yearly totals can sum
