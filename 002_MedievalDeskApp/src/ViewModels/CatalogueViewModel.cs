@@ -373,21 +373,18 @@ public partial class CatalogueViewModel : ViewModelBase
         // FirstOrDefault yields a default pair when no century label matches (the "All" choice),
         // and (0, 0) never occurs in the map, so a default value means no date bounds.
         var (from, to) = century.Value == default ? ((int?)null, (int?)null) : ((int?)century.Value.From, (int?)century.Value.To);
-        // No culture criterion.
-        var culture = (CoinCulture?)null;
         var material = Pick(SelectedMaterial, AllMaterials, _materials, CatalogTerms.Material);
         var denom = Pick(SelectedDenomination, AllDenominations, _denominations, CatalogTerms.Denomination);
-        var authType = authorityType;   // enum — nothing to map
         var entity = Pick(SelectedHistoricalEntity, AllEntities, _entities, CatalogTerms.Authority);
         var dynasty = Pick(SelectedDynasty, AllDynasties, _dynasties, CatalogTerms.Dynasty);
-        var verif = verification;       // enum
         // An unmatched territory label yields null, meaning no territory criterion.
         var terr = string.IsNullOrEmpty(territory) ? null : territory;
         var rulerKey = Pick(SelectedRuler, AllRulers, _rulers, CatalogTerms.Ruler);
-        return new CatalogueFilter(culture, material, denom,
+        // No culture criterion.
+        return new CatalogueFilter(null, material, denom,
             null, null,
-            authType,
-            entity, dynasty, verif, terr,
+            authorityType,
+            entity, dynasty, verification, terr,
             rulerKey, from, to);
     }
 

@@ -47,8 +47,7 @@ public partial class ExchangesViewModel : ViewModelBase
     [RelayCommand]
     private void OpenCollection()
     {
-        var vm = _sp.GetRequiredService<CollectionViewModel>();
-        _navigation.Navigate(vm);
+        _navigation.Navigate(_sp.GetRequiredService<CollectionViewModel>());
     }
 
     public void Open(CollectionListItem item)
