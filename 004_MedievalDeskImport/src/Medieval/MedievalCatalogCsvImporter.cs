@@ -5,7 +5,7 @@ using MedievalDesk.Core.Entities;
 namespace MedievalDesk.Import.Medieval;
 
 /// <summary>
-/// Importeur CSV d'une famille du catalogue médiéval (§7, §16.2).
+/// Importeur CSV d'une famille du catalogue médiéval.
 ///
 /// Format attendu : des lignes <c>authority_type</c>,
 /// <c>catalog_code</c>, <c>record_level</c>, <c>parent_code</c>
@@ -85,7 +85,7 @@ public static class MedievalCatalogCsvImporter
             return;
         }
 
-        // Champs obligatoires (§7.1).
+        // Champs obligatoires.
         var missing = new List<string>();
         if (string.IsNullOrWhiteSpace(row.Authority)) missing.Add("autorité");
         if (string.IsNullOrWhiteSpace(row.Denomination)) missing.Add("dénomination");
@@ -109,7 +109,7 @@ public static class MedievalCatalogCsvImporter
             return;
         }
 
-        // Source forte requise (§9.2).
+        // Source forte requise.
         var hasReference = !string.IsNullOrWhiteSpace(row.ReferenceName);
         if (string.IsNullOrWhiteSpace(row.SourceUrl) && !hasReference)
         {
@@ -118,7 +118,7 @@ public static class MedievalCatalogCsvImporter
             return;
         }
 
-        // Taxonomie fermée — valeurs inconnues en quarantaine (§7.3).
+        // Taxonomie fermée — valeurs inconnues en quarantaine.
         var authorityType = ParseAuthorityType(row.AuthorityType);
         if (authorityType is null)
         {
@@ -143,7 +143,7 @@ public static class MedievalCatalogCsvImporter
             report.UnrecognizedReference(code, $"catalogue de référence non listé : « {row.ReferenceName} »");
         }
 
-        // Avers / revers — identification (§7.2).
+        // Avers / revers — identification.
         if (string.IsNullOrWhiteSpace(row.ObverseDescriptionFr) || string.IsNullOrWhiteSpace(row.ReverseDescriptionFr))
         {
             report.Warn(code, "description FR incomplète (avers/revers)");
@@ -153,8 +153,8 @@ public static class MedievalCatalogCsvImporter
             report.Warn(code, "description EN incomplète (avers/revers)");
         }
 
-        // Images absentes par principe (§7.4 — jamais inventer) ; signalé pour
-        // la passe suivante (pipeline images, §11).
+        // Images absentes par principe (jamais inventer) ; signalé pour
+        // la passe suivante (pipeline images).
         report.MissingImage(code, "aucune image fournie par le CSV — à sourcer via le pipeline images (§11)");
 
         // Key is built from trimmed, lower-cased fields plus the start year, e.g. "france|philippe
@@ -204,7 +204,7 @@ public static class MedievalCatalogCsvImporter
                 : null,
             SourceUrl = NullIfBlank(row.SourceUrl),
             VerificationStatus = verification,
-            // Le catalogue médiéval n'est pas antique (§9).
+            // Le catalogue médiéval n'est pas antique.
             Culture = CoinCulture.Unknown,
         };
 
@@ -478,7 +478,7 @@ public static class MedievalCatalogCsvImporter
     internal static string? Col(List<string> r, int i) => i >= 0 && i < r.Count ? r[i] : null;
 }
 
-/// <summary>Une ligne du CSV du catalogue médiéval (colonnes §7).</summary>
+/// <summary>Une ligne du CSV du catalogue médiéval.</summary>
 public sealed class MedievalCatalogCsvRow
 {
     public int LineNumber { get; set; }

@@ -3,11 +3,11 @@ using System.Text;
 namespace MedievalDesk.Import.Medieval;
 
 /// <summary>
-/// Rapport d'un lot d'import du catalogue médiéval (§7.4).
+/// Rapport d'un lot d'import du catalogue médiéval.
 ///
 /// Mêmes catégories que le rapport Nomisma : erreurs bloquantes,
 /// avertissements, taxonomies inconnues, doublons probables, images
-/// manquantes, droits incomplets, références non reconnues (§15.3).
+/// manquantes, droits incomplets, références non reconnues.
 /// </summary>
 public sealed class MedievalCatalogImportReport
 {
