@@ -91,7 +91,7 @@ public class AppTests : IDisposable
         var root = AppContext.BaseDirectory;
         while (!File.Exists(Path.Combine(root, "MedievalDesk.sln"))) root = Path.GetDirectoryName(root)!;
         var keys = new HashSet<string>();
-        foreach (var file in Directory.EnumerateFiles(Path.Combine(root, "002_MedievalDeskApp", "src"), "*", SearchOption.AllDirectories))
+        foreach (var file in Directory.EnumerateFiles(Path.Combine(root, "MedievalDesk.App", "src"), "*", SearchOption.AllDirectories))
         {
             var text = File.ReadAllText(file);
             var pattern = file.EndsWith(".axaml") ? @"\{l:T (\w+)\}" : file.EndsWith(".cs") ? @"L\.[TF]\(""(\w+)""[,)]|""((?:Field|Edit)[A-Z]\w*)""" : null;
